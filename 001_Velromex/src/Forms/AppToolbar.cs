@@ -209,12 +209,12 @@ namespace Velromex.Forms
 
             foreach (var item in this.LeftToolbarItems)
             {
-                item.SetInheritedBindingContext(this.BindingContext);
+                SetInheritedBindingContext(item, this.BindingContext);
             }
 
             foreach (var item in this.RightToolbarItems)
             {
-                item.SetInheritedBindingContext(this.BindingContext);
+                SetInheritedBindingContext(item, this.BindingContext);
             }
         }
 
@@ -284,7 +284,7 @@ namespace Velromex.Forms
             for (int i = 0; i < items.Count; i++)
             {
                 var item = items[i] as AppToolbarItem;
-                item.SetInheritedBindingContext(this.BindingContext);
+                SetInheritedBindingContext(item, this.BindingContext);
                 layout.Children.Insert(startingIndex + i, NewButton(item));
             }
         }

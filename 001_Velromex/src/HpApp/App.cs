@@ -31,7 +31,7 @@ namespace Velromex.HpApp
 				bindingExtension2.Path = "Text";
 				// No service provider is passed, so the binding resolves against the cell's
 				// binding context, which is the row item.
-				var b = bindingExtension2.ProvideValue(null);
+				var b = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)bindingExtension2).ProvideValue(null);
 				headerCell.SetBinding(global::Velromex.HpApp.Cells.HeaderCell.TextProperty, b);
 				return headerCell;
 			}
@@ -59,10 +59,10 @@ namespace Velromex.HpApp
 				var nameScope1 = new global::Xamarin.Forms.Internals.NameScope();
 				global::Xamarin.Forms.Internals.NameScope.SetNameScope(titleAndTextCell, nameScope1);
 				bindingExtension1.Path = "Title";
-				var b1 = bindingExtension1.ProvideValue(null);
+				var b1 = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)bindingExtension1).ProvideValue(null);
 				titleAndTextCell.SetBinding(global::Velromex.HpApp.Cells.TitleAndTextCell.TitleProperty, b1);
 				bindingExtension2.Path = "Text";
-				var b2 = bindingExtension2.ProvideValue(null);
+				var b2 = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)bindingExtension2).ProvideValue(null);
 				titleAndTextCell.SetBinding(global::Velromex.HpApp.Cells.TitleAndTextCell.TextProperty, b2);
 				return titleAndTextCell;
 			}
@@ -89,7 +89,7 @@ namespace Velromex.HpApp
 				var nameScope = new global::Xamarin.Forms.Internals.NameScope();
 				global::Xamarin.Forms.Internals.NameScope.SetNameScope(singleSelectionCell, nameScope);
 				bindingExtension2.Path = "Text";
-				var b = bindingExtension2.ProvideValue(null);
+				var b = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)bindingExtension2).ProvideValue(null);
 				singleSelectionCell.SetBinding(global::Velromex.HpApp.Cells.SingleSelectionCell.TextProperty, b);
 				return singleSelectionCell;
 			}

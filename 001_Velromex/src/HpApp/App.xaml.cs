@@ -9,6 +9,11 @@ using Velromex.HpApp.Services;
 using Velromex.HpApp.Models;
 using Xamarin.Forms;
 using Prism.Navigation;
+using Plugin.BLE;
+using Plugin.BLE.Abstractions.Contracts;
+using Velromex.Ble;
+using Velromex.Forms;
+using Velromex.HpApp.Views;
 
 namespace Velromex.HpApp
 {
@@ -68,6 +73,31 @@ namespace Velromex.HpApp
             }
         }
 
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterForNavigation<AppNavigationPage>();
+            containerRegistry.RegisterForNavigation<StartupPage>();
+            containerRegistry.RegisterForNavigation<NoPermissionPage>();
+            containerRegistry.RegisterForNavigation<ErrorPage>();
+            containerRegistry.RegisterForNavigation<ConnectStartGuidePage>();
+            containerRegistry.RegisterForNavigation<ConnectStartPairingPage>();
+            containerRegistry.RegisterForNavigation<PairingGuidePage>();
+            containerRegistry.RegisterForNavigation<ConnectStatusPage>();
+            containerRegistry.RegisterForNavigation<ConnectionFailedPage>();
+            containerRegistry.RegisterForNavigation<DeviceControlPage>();
+            containerRegistry.RegisterForNavigation<DisconnectGuidePage>();
+            containerRegistry.RegisterForNavigation<AboutThisAppPage>();
+            containerRegistry.RegisterForNavigation<AboutThisDevicePage>();
+            containerRegistry.RegisterForNavigation<HowToUseRootPage>();
+            containerRegistry.RegisterForNavigation<HowToUseDetailPage>();
+            containerRegistry.RegisterForNavigation<LicenseListPage>();
+            containerRegistry.RegisterForNavigation<LicenseViewPage>();
+
+            containerRegistry.RegisterSingleton<IHpApp, Models.HpApp>();
+            containerRegistry.RegisterSingleton<IBleDeviceFactory, BleDeviceFactory>();
+            containerRegistry.RegisterInstance<IBluetoothLE>(CrossBluetoothLE.Current);
+        }
 
         private Boolean HasCulture(System.Globalization.CultureInfo ci)
         {

@@ -286,7 +286,7 @@ namespace Velromex.HpApp.Models
                 // A connect starts from any idle state or while system pairing is in progress.
                 // When already connected, it restarts only if the audio device changed or the BLE
                 // peripheral was lost. An active Connecting or Attaching is never restarted.
-                if (Status == AppStatus.None
+                if (Status == AppStatus.Startup
                     || Status == AppStatus.NoPermission
                     || Status == AppStatus.BleOff
                     || Status == AppStatus.WaitStartConnect
@@ -304,7 +304,7 @@ namespace Velromex.HpApp.Models
             }
             else
             {
-                if (Status == AppStatus.None
+                if (Status == AppStatus.Startup
                     || Status == AppStatus.NoPermission
                     || Status == AppStatus.BleOff)
                 {

@@ -24,7 +24,7 @@ namespace Velromex.HpApp.Views
 		/// </summary>
 		/// <param name="title">タイトル。</param>
 		/// <param name="blocks">説明文ブロックのリスト。</param>
-		public void SetMessage(string title, HowToUsePopupBlock[] blocks)
+		public void SetMessage(string title, params HowToUsePopupBlock[] blocks)
 		{
 			this.titleLabel.Text = title;
 

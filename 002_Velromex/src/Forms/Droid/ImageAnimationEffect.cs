@@ -2,6 +2,9 @@ using Android.Graphics.Drawables;
 using Android.Widget;
 using System.ComponentModel;
 
+[assembly: Xamarin.Forms.ResolutionGroupName("Velromex.Forms")]
+[assembly: Xamarin.Forms.ExportEffect(typeof(Velromex.Forms.Droid.ImageAnimationEffect), "ImageAnimationEffect")]
+
 namespace Velromex.Forms.Droid
 {
     /// <summary>

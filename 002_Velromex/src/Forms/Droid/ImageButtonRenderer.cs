@@ -8,6 +8,8 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Velromex.Forms.ImageButton), typeof(Velromex.Forms.Droid.ImageButtonRenderer))]
+
 namespace Velromex.Forms.Droid
 {
     /// <summary>

@@ -1,6 +1,5 @@
 using Android.App;
 using Android.Content;
-using Velromex.HpApp.Presenters;
 using Plugin.CurrentActivity;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;

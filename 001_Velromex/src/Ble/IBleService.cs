@@ -1,0 +1,9 @@
+namespace Velromex.Ble
+{
+    /// <summary>
+    /// BLEデバイスが持つサービスの共通インタフェース
+    /// </summary>
+    public interface IBleService
+    {
+    }
+}

@@ -1,0 +1,30 @@
+// Replacement for Plugin.CurrentActivity (not served here): the activity the app runs in.
+using Android.App;
+using Android.Content;
+using Android.OS;
+
+namespace Plugin.CurrentActivity
+{
+    public interface ICurrentActivity
+    {
+        Activity Activity { get; }
+
+        Context AppContext { get; }
+
+        void Init(Activity activity, Bundle bundle);
+    }
+
+    public static class CrossCurrentActivity
+    {
+        public static ICurrentActivity Current { get; } = new CurrentActivity();
+
+        class CurrentActivity : ICurrentActivity
+        {
+            public Activity Activity { get; private set; }
+
+            public Context AppContext => Application.Context;
+
+            public void Init(Activity activity, Bundle bundle) => Activity = activity;
+        }
+    }
+}
