@@ -42,6 +42,7 @@ namespace Xamarin.Forms
             Device.Info = new AndroidDeviceInfo();
             ExpressionSearch.Default = new ExpressionSearcher();
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
+            DependencyService.Register<IDeserializer, PropertiesStore>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             IsInitialized = true;
         }
@@ -81,6 +82,35 @@ namespace Xamarin.Forms
             public override Size PixelScreenSize => new Size(1080, 1920);
             public override Size ScaledScreenSize => new Size(360, 640);
             public override double ScalingFactor => 3;
+        }
+
+        /// <summary>
+        /// Application.Properties, kept in the app's data folder across runs.
+        /// </summary>
+        sealed class PropertiesStore : IDeserializer
+        {
+            static string FilePath => Path.Combine(Android.App.Launcher.DataDirectory, "PropertyStore.forms");
+
+            static readonly System.Runtime.Serialization.DataContractSerializer Serializer =
+                new System.Runtime.Serialization.DataContractSerializer(typeof(Dictionary<string, object>));
+
+            public Task<IDictionary<string, object>> DeserializePropertiesAsync()
+            {
+                if (!File.Exists(FilePath))
+                {
+                    return Task.FromResult<IDictionary<string, object>>(null);
+                }
+                using var stream = File.OpenRead(FilePath);
+                return Task.FromResult<IDictionary<string, object>>((Dictionary<string, object>)Serializer.ReadObject(stream));
+            }
+
+            public Task SerializePropertiesAsync(IDictionary<string, object> properties)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+                using var stream = File.Create(FilePath);
+                Serializer.WriteObject(stream, new Dictionary<string, object>(properties));
+                return Task.CompletedTask;
+            }
         }
 
         sealed class SystemResources : ISystemResourcesProvider
@@ -127,7 +157,7 @@ namespace Xamarin.Forms
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
                 throw new NotSupportedException("No network on this phone");
 
-            public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStorage(Android.App.Launcher.DataDirectory);
+            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("Use the data folder");
 
             public void OpenUriAction(Uri uri) => Console.WriteLine($"[Android] open uri: {uri}");
 
@@ -168,36 +198,6 @@ namespace Xamarin.Forms
                 _timer?.Dispose();
                 _timer = null;
             }
-        }
-
-        /// <summary>
-        /// The app's private files, in the data folder.
-        /// </summary>
-        sealed class FolderStorage : IIsolatedStorageFile
-        {
-            readonly string _root;
-
-            public FolderStorage(string root) => _root = root;
-
-            string Full(string path) => Path.Combine(_root, path);
-
-            public Task CreateDirectoryAsync(string path)
-            {
-                Directory.CreateDirectory(Full(path));
-                return Task.CompletedTask;
-            }
-
-            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
-
-            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
-
-            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
-
-            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) =>
-                Task.FromResult<Stream>(new FileStream(Full(path), mode, access));
-
-            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
-                Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
         }
     }
 }

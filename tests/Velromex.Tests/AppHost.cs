@@ -21,6 +21,14 @@ namespace Velromex.Tests
     /// </summary>
     static class AppHost
     {
+        static void ClearInstance(object target, params string[] events)
+        {
+            foreach (var name in events)
+            {
+                target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, null);
+            }
+        }
+
         public const string Headset = @"""address"": ""F4:0E:11:12:34:56"", ""name"": ""HP-01"", ""bleId"": ""00000000-0000-0000-0000-f40e11123457"",
             ""bleName"": ""HP-01 LE"", ""manufacturer"": ""Velromex"", ""model"": ""HP-01"", ""firmware"": ""1.2.0"", ""software"": ""1.2.3"",
             ""brand"": ""Velromex"", ""battery"": 80, ""anc"": 1, ""codec"": ""AAC"", ""version"": 1, ""imageId"": 1";
@@ -37,7 +45,8 @@ namespace Velromex.Tests
         /// </summary>
         public static void Start(Phone phone, string dataDirectory = null)
         {
-            ResetProcessCaches(); System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.TextWriterTraceListener(Console.Out));
+            Launcher.Sleep();
+            ResetProcessCaches();
             Looper.Prepare();
             Launcher.DataDirectory = dataDirectory ?? Directory.CreateTempSubdirectory("velromex-test").FullName;
             Launcher.Start(typeof(MainActivity).Assembly);
@@ -60,6 +69,19 @@ namespace Velromex.Tests
         /// </summary>
         static void ResetProcessCaches()
         {
+            // The previous app's listeners on the phone's radio and broadcasts go with its process.
+            var ble = Plugin.BLE.CrossBluetoothLE.Current;
+            ClearInstance(ble, "StateChanged");
+            ClearInstance(ble.Adapter, "DeviceAdvertised", "DeviceConnectionLost", "ScanTimeoutElapsed");
+            ((System.Collections.IDictionary)ble.Adapter.GetType().GetField("_devices", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ble.Adapter)).Clear();
+            ((System.Collections.IList)typeof(Android.Content.Context).GetField("Receivers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+            var implementations = (System.Collections.IDictionary)typeof(DependencyService).GetField("DependencyImplementations", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            foreach (var data in implementations.Values)
+            {
+                data?.GetType().GetField("<GlobalInstance>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(data, null);
+            }
+            Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.ToList().ForEach(_ => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync());
+
             var asm = typeof(IHpApp).Assembly;
             var settings = asm.GetType("Velromex.HpApp.Models.AppSettings").GetProperty("Current").GetValue(null);
             foreach (var name in new[] { "_productInfos", "_usedIds" })

@@ -14,7 +14,7 @@ namespace Velromex.Ble
     /// with the status code in byte 0.
     /// </summary>
     [VelromexUuid(0x1EE0)]
-    class HpControlService : BleService, IPlaybackService, IHpControlService
+    class HpControlService : BleService, IPlaybackService, IHpControlService, IVolumeService, IAlertService, IUpdateService
     {
         BleCharacteristic _status;
         BleCharacteristic _operation;
@@ -395,7 +395,7 @@ namespace Velromex.Ble
             }
         }
 
-        public (int Minimum, int Maximum, int Step) VolumeRange => (_minVolume, _maxVolume, _volumeStep);
+        public (int Min, int Max, int Step) VolumeRange => (_minVolume, _maxVolume, _volumeStep);
         public int Volume
         {
             get => _volume;
@@ -491,9 +491,8 @@ namespace Velromex.Ble
         }
         bool IsKnownValue(Enum value)
         {
-            // GetCustomAttributes returns an array, never null, so this test is always true and
-            // IsKnownValue always returns true.
-            if(value.GetType().GetCustomAttributes(typeof(FlagsAttribute), true) != null)
+            // [Flags] enums take any combination of bits, so only they pass unchecked.
+            if(value.GetType().IsDefined(typeof(FlagsAttribute), true))
             {
                 return true;
             }
@@ -625,8 +624,8 @@ namespace Velromex.Ble
             var prevBassBoost = BassBoost;
             try
             {
-                // Applied before the write and rolled back together on failure. Unknown enum
-                // values are not rejected.
+                // Applied before the write and rolled back together on failure, including an
+                // unknown enum value that the setters reject.
                 EqStatus = eq;
                 BassBoost = bassBoost;
 

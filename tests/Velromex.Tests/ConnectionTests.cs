@@ -1,0 +1,153 @@
+using System.IO;
+using Android.App;
+using Simulator;
+using Velromex.Ble;
+using Velromex.HpApp.Models;
+using Velromex.HpApp.ViewModels;
+using Velromex.HpApp.Views;
+using Xunit;
+
+namespace Velromex.Tests
+{
+    /// <summary>
+    /// Connecting, controlling and disconnecting the simulated headset through the app's own services.
+    /// </summary>
+    public class ConnectionTests
+    {
+        static DeviceControlPageViewModel Control(DeviceControlPage page) => (DeviceControlPageViewModel)page.BindingContext;
+
+        static DeviceControlPage Connected() => AppHost.WaitFor<DeviceControlPage>(p => AppHost.App.Status == AppStatus.Connected, 20);
+
+        [Fact]
+        public void ConnectsToThePairedHeadsetFromTheGuide()
+        {
+            AppHost.Start(AppHost.Phone(headset: "\"bonded\": true"));
+            var guide = AppHost.WaitFor<ConnectStartGuidePage>();
+            ((ConnectStartGuidePageViewModel)guide.BindingContext).ConnectToPairedDeviceCommand.Execute(null);
+            Connected();
+            Assert.True(Phone.Current.Headset.AudioConnected);
+            Assert.True(Phone.Current.Headset.BleConnected);
+        }
+
+        [Fact]
+        public void PairsANewHeadset()
+        {
+            AppHost.Start(AppHost.Phone());
+            var guide = AppHost.WaitFor<ConnectStartGuidePage>();
+            ((ConnectStartGuidePageViewModel)guide.BindingContext).NextCommand.Execute(null);
+            var pairing = AppHost.WaitFor<ConnectStartPairingPage>();
+            ((ConnectStartPairingPageViewModel)pairing.BindingContext).NextCommand.Execute(null);
+            Connected();
+            Assert.True(Phone.Current.Headset.Bonded);
+            Assert.True(Phone.Current.Headset.AudioConnected);
+        }
+
+        [Fact]
+        public void AutoConnectsThroughAScanShowsTheHeadsetsValuesAndCachesItForTheNextStart()
+        {
+            var data = Directory.CreateTempSubdirectory("velromex-test").FullName;
+            AppHost.Start(AppHost.Phone(headset: "\"bonded\": true, \"audioConnected\": true, \"updateAvailable\": true"), data);
+            var control = Control(Connected());
+            AppHost.WaitUntil(() => control.Codec == "AAC" && control.UpdateAvailable);
+            Assert.Equal(80, control.BatteryLevel);
+            Assert.Equal("Velromex HP-01", control.ProductName);
+            Assert.Equal(AncStatus.On, control.AncStatus);
+            Assert.Equal("Update available", control.UpdateStatusText);
+            Launcher.Sleep();
+            AppHost.Run(200);
+
+            // Next start: the headset no longer advertises, so only the cached product info can find it.
+            AppHost.Start(AppHost.Phone(headset: "\"bonded\": true, \"audioConnected\": true, \"bleName\": \"other\""), data);
+            Connected();
+        }
+
+        [Fact]
+        public void AutoConnectsThroughTheSystemList()
+        {
+            AppHost.Start(AppHost.Phone(headset: "\"bonded\": true, \"audioConnected\": true, \"bleInSystemList\": true"));
+            Connected();
+        }
+
+        [Fact]
+        public void AFailedConnectShowsTheFailurePageAndRetryGoesBackToTheGuide()
+        {
+            AppHost.Start(AppHost.Phone(headset: "\"inRange\": false"));
+            var guide = AppHost.WaitFor<ConnectStartGuidePage>();
+            ((ConnectStartGuidePageViewModel)guide.BindingContext).ConnectToPairedDeviceCommand.Execute(null);
+            var failed = AppHost.WaitFor<ConnectionFailedPage>();
+            ((ConnectionFailedPageViewModel)failed.BindingContext).RetryCommand.Execute(null);
+            AppHost.WaitFor<ConnectStartGuidePage>();
+        }
+
+        [Fact]
+        public void AncSetFromTheAppReachesTheHeadsetAndComesBack()
+        {
+            AppHost.Start(AppHost.Phone(headset: "\"bonded\": true, \"audioConnected\": true"));
+            var page = Connected();
+            Control(page).AncCommand.Execute(AncStatus.HearThrough);
+            AppHost.WaitUntil(() => Phone.Current.Headset.Anc == 2);
+            Phone.Current.Headset.Anc = 0;
+            Phone.Current.Headset.NotifyStatus(0x0B);
+            AppHost.WaitUntil(() => Control(page).AncStatus == AncStatus.Off);
+        }
+
+        [Fact]
+        public void AnUnknownAncValueFromTheHeadsetLeavesTheStatus()
+        {
+            AppHost.Start(AppHost.Phone(headset: "\"bonded\": true, \"audioConnected\": true"));
+            var control = Control(Connected());
+            AppHost.WaitUntil(() => control.AncStatus == AncStatus.On);
+            Phone.Current.Headset.Anc = 7;
+            Phone.Current.Headset.NotifyStatus(0x0B);
+            AppHost.Run(300);
+            Assert.Equal(AncStatus.On, control.AncStatus);
+        }
+
+        [Fact]
+        public void TheControlServiceIsFoundUnderEachInterfaceItOffers()
+        {
+            AppHost.Start(AppHost.Phone(headset: "\"bonded\": true, \"audioConnected\": true"));
+            Connected();
+            var device = AppHost.App.BleDevice;
+            var control = device.GetService<IHpControlService>();
+            Assert.Same(control, device.GetService<IVolumeService>());
+            Assert.Same(control, device.GetService<IAlertService>());
+            Assert.Same(control, device.GetService<IUpdateService>());
+            Assert.Same(control, device.GetService<IPlaybackService>());
+        }
+
+        [Fact]
+        public void DisconnectDropsBothLinks()
+        {
+            AppHost.Start(AppHost.Phone(headset: "\"bonded\": true, \"audioConnected\": true"));
+            var page = Connected();
+            Control(page).DisconnectCommand.Execute(null);
+            AppHost.WaitFor<ConnectStartGuidePage>();
+            Assert.False(Phone.Current.Headset.AudioConnected);
+            Assert.False(Phone.Current.Headset.BleConnected);
+        }
+
+        [Fact]
+        public void ALostLinkReconnects()
+        {
+            AppHost.Start(AppHost.Phone(headset: "\"bonded\": true, \"audioConnected\": true"));
+            Connected();
+            Phone.Current.Headset.DropBle();
+            AppHost.WaitUntil(() => AppHost.App.Status != AppStatus.Connected);
+            Connected();
+            Assert.True(Phone.Current.Headset.BleConnected);
+        }
+
+        [Fact]
+        public void SleepDuringAConnectCancelsItAndResumeConnectsAgain()
+        {
+            AppHost.Start(AppHost.Phone(headset: "\"bonded\": true, \"audioConnected\": true"));
+            AppHost.WaitUntil(() => AppHost.App.ConnectStatus == ConnectStatus.Connecting);
+            Launcher.Sleep();
+            AppHost.WaitUntil(() => AppHost.App.Status == AppStatus.WaitStartConnect);
+            Assert.False(Phone.Current.Headset.BleConnected);
+            Launcher.Resume();
+            Connected();
+        }
+    }
+}
