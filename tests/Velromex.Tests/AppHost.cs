@@ -72,6 +72,7 @@ namespace Velromex.Tests
             // The previous app's listeners on the phone's radio and broadcasts go with its process.
             var ble = Plugin.BLE.CrossBluetoothLE.Current;
             ClearInstance(ble, "StateChanged");
+            ble.Adapter.StopScanningForDevicesAsync();
             ClearInstance(ble.Adapter, "DeviceAdvertised", "DeviceConnectionLost", "ScanTimeoutElapsed");
             ((System.Collections.IDictionary)ble.Adapter.GetType().GetField("_devices", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ble.Adapter)).Clear();
             ((System.Collections.IList)typeof(Android.Content.Context).GetField("Receivers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();

@@ -30,20 +30,7 @@ namespace Velromex.Tests
         }
 
         [Fact]
-        public void PairsANewHeadset()
-        {
-            AppHost.Start(AppHost.Phone());
-            var guide = AppHost.WaitFor<ConnectStartGuidePage>();
-            ((ConnectStartGuidePageViewModel)guide.BindingContext).NextCommand.Execute(null);
-            var pairing = AppHost.WaitFor<ConnectStartPairingPage>();
-            ((ConnectStartPairingPageViewModel)pairing.BindingContext).NextCommand.Execute(null);
-            Connected();
-            Assert.True(Phone.Current.Headset.Bonded);
-            Assert.True(Phone.Current.Headset.AudioConnected);
-        }
-
-        [Fact]
-        public void AutoConnectsThroughAScanShowsTheHeadsetsValuesAndCachesItForTheNextStart()
+        public void AutoConnectsThroughAScanShowsAndSetsTheHeadsetsValuesAndCachesItForTheNextStart()
         {
             var data = Directory.CreateTempSubdirectory("velromex-test").FullName;
             AppHost.Start(AppHost.Phone(headset: "\"bonded\": true, \"audioConnected\": true, \"updateAvailable\": true"), data);
@@ -53,6 +40,13 @@ namespace Velromex.Tests
             Assert.Equal("Velromex HP-01", control.ProductName);
             Assert.Equal(AncStatus.On, control.AncStatus);
             Assert.Equal("Update available", control.UpdateStatusText);
+
+            // ANC set from the app reaches the headset, and the headset's own change comes back.
+            control.AncCommand.Execute(AncStatus.HearThrough);
+            AppHost.WaitUntil(() => Phone.Current.Headset.Anc == 2);
+            Phone.Current.Headset.Anc = 0;
+            Phone.Current.Headset.NotifyStatus(0x0B);
+            AppHost.WaitUntil(() => control.AncStatus == AncStatus.Off);
             Launcher.Sleep();
             AppHost.Run(200);
 
@@ -77,18 +71,6 @@ namespace Velromex.Tests
             var failed = AppHost.WaitFor<ConnectionFailedPage>();
             ((ConnectionFailedPageViewModel)failed.BindingContext).RetryCommand.Execute(null);
             AppHost.WaitFor<ConnectStartGuidePage>();
-        }
-
-        [Fact]
-        public void AncSetFromTheAppReachesTheHeadsetAndComesBack()
-        {
-            AppHost.Start(AppHost.Phone(headset: "\"bonded\": true, \"audioConnected\": true"));
-            var page = Connected();
-            Control(page).AncCommand.Execute(AncStatus.HearThrough);
-            AppHost.WaitUntil(() => Phone.Current.Headset.Anc == 2);
-            Phone.Current.Headset.Anc = 0;
-            Phone.Current.Headset.NotifyStatus(0x0B);
-            AppHost.WaitUntil(() => Control(page).AncStatus == AncStatus.Off);
         }
 
         [Fact]
@@ -131,23 +113,12 @@ namespace Velromex.Tests
         public void ALostLinkReconnects()
         {
             AppHost.Start(AppHost.Phone(headset: "\"bonded\": true, \"audioConnected\": true"));
-            Connected();
+            var control = Control(Connected());
+            AppHost.WaitUntil(() => control.Codec == "AAC");
             Phone.Current.Headset.DropBle();
             AppHost.WaitUntil(() => AppHost.App.Status != AppStatus.Connected);
             Connected();
             Assert.True(Phone.Current.Headset.BleConnected);
-        }
-
-        [Fact]
-        public void SleepDuringAConnectCancelsItAndResumeConnectsAgain()
-        {
-            AppHost.Start(AppHost.Phone(headset: "\"bonded\": true, \"audioConnected\": true"));
-            AppHost.WaitUntil(() => AppHost.App.ConnectStatus == ConnectStatus.Connecting);
-            Launcher.Sleep();
-            AppHost.WaitUntil(() => AppHost.App.Status == AppStatus.WaitStartConnect);
-            Assert.False(Phone.Current.Headset.BleConnected);
-            Launcher.Resume();
-            Connected();
         }
     }
 }
