@@ -12,7 +12,7 @@ namespace Velromex.Example
 {
     static class Program
     {
-        const string Help = "commands: tap N | tap TEXT | back | sleep | resume | bluetooth on|off | quit";
+        const string Help = "commands: tap N | tap TEXT | back | sleep | resume | bluetooth on|off | drop (the headset's BLE link is lost) | quit";
 
         static int Main(string[] args)
         {
@@ -87,6 +87,9 @@ namespace Velromex.Example
                     break;
                 case "bluetooth" when words.Length == 2 && (words[1] == "on" || words[1] == "off"):
                     Phone.Current.SetBluetooth(words[1] == "on");
+                    break;
+                case "drop":
+                    Phone.Current.Headset?.DropBle();
                     break;
                 default:
                     Console.WriteLine(Help);

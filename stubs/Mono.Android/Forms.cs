@@ -122,7 +122,7 @@ namespace Xamarin.Forms
         {
             public bool IsInvokeRequired => !Looper.MainLooper.IsCurrentThread;
 
-            public string RuntimePlatform => Device.Android;
+            public string RuntimePlatform => Simulator.Phone.Current.Platform;
 
             public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
@@ -259,6 +259,14 @@ namespace Xamarin.Forms.Platform.Android
             while (page is NavigationPage holder && holder.CurrentPage != null)
             {
                 page = holder.CurrentPage;
+            }
+            foreach (var shown in new[] { main, top, page })
+            {
+                // A renderer marks what it shows as platform-enabled; pages hold alerts until then.
+                if (shown != null)
+                {
+                    shown.IsPlatformEnabled = true;
+                }
             }
             if (page != _shown)
             {

@@ -27,7 +27,7 @@ namespace Android.OS
         public static Looper MainLooper { get; } = new Looper();
 
         /// <summary>
-        /// Runs after each message: the platform uses it to follow what is on screen.
+        /// Runs after each message and each wait: the platform uses it to follow what is on screen.
         /// </summary>
         public event Action Idle;
 
@@ -87,8 +87,8 @@ namespace Android.OS
                 {
                     Console.Error.WriteLine($"[Android] uncaught exception on the main thread: {e}");
                 }
-                Idle?.Invoke();
             }
+            Idle?.Invoke();
         }
 
         sealed class LooperContext : SynchronizationContext

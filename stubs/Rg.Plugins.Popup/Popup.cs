@@ -21,6 +21,11 @@ namespace Rg.Plugins.Popup.Pages
         }
 
         public IPopupAnimation Animation { get; set; }
+
+        /// <summary>
+        /// A popup does not handle back itself, so back closes it.
+        /// </summary>
+        protected override bool OnBackButtonPressed() => false;
     }
 }
 

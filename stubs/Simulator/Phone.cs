@@ -34,6 +34,8 @@ namespace Simulator
         public bool Bluetooth { get; set; } = true;
         public bool LocationGranted { get; set; } = true;
         public string Locale { get; set; } = "en-US";
+        /// <summary>What Xamarin.Forms reports as Device.RuntimePlatform; "iOS" lets the shared app take its iOS branches.</summary>
+        public string Platform { get; set; } = "Android";
         public List<string> InstalledApps { get; set; } = new List<string>();
         public Headset Headset { get; set; }
 

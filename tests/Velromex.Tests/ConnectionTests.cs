@@ -30,6 +30,19 @@ namespace Velromex.Tests
         }
 
         [Fact]
+        public void PairsANewHeadset()
+        {
+            AppHost.Start(AppHost.Phone());
+            var guide = AppHost.WaitFor<ConnectStartGuidePage>();
+            ((ConnectStartGuidePageViewModel)guide.BindingContext).NextCommand.Execute(null);
+            var pairing = AppHost.WaitFor<ConnectStartPairingPage>();
+            ((ConnectStartPairingPageViewModel)pairing.BindingContext).NextCommand.Execute(null);
+            Connected();
+            Assert.True(Phone.Current.Headset.Bonded);
+            Assert.True(Phone.Current.Headset.AudioConnected);
+        }
+
+        [Fact]
         public void AutoConnectsThroughAScanShowsAndSetsTheHeadsetsValuesAndCachesItForTheNextStart()
         {
             var data = Directory.CreateTempSubdirectory("velromex-test").FullName;
@@ -107,6 +120,19 @@ namespace Velromex.Tests
             AppHost.WaitFor<ConnectStartGuidePage>();
             Assert.False(Phone.Current.Headset.AudioConnected);
             Assert.False(Phone.Current.Headset.BleConnected);
+        }
+
+        [Fact]
+        public void SleepDuringAConnectCancelsItAndResumeConnectsAgain()
+        {
+            AppHost.Start(AppHost.Phone(headset: "\"bonded\": true, \"audioConnected\": true"));
+            AppHost.WaitUntil(() => AppHost.App.ConnectStatus == ConnectStatus.Connecting);
+            Launcher.Sleep();
+            AppHost.WaitUntil(() => AppHost.App.Status == AppStatus.WaitStartConnect);
+            AppHost.Run(500);
+            Assert.False(Phone.Current.Headset.BleConnected);
+            Launcher.Resume();
+            Connected();
         }
 
         [Fact]
