@@ -303,8 +303,6 @@ namespace Android.Bluetooth
 
     public sealed class BluetoothHeadset : BluetoothProfileProxy
     {
-        public const string ActionConnectionStateChanged = "android.bluetooth.headset.profile.action.CONNECTION_STATE_CHANGED";
-
         internal override bool IsConnected(Headset headset) => headset.HandsFreeConnected;
 
         internal override void SetConnected(Headset headset, bool connected) => headset.HandsFreeConnected = connected;

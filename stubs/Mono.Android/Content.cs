@@ -21,8 +21,6 @@ namespace Android.Content
 
         static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> Receivers = new List<(BroadcastReceiver, IntentFilter)>();
 
-        public virtual Context ApplicationContext => Android.App.Application.Context;
-
         public virtual Res.Resources Resources => ((Android.App.Application)Android.App.Application.Context).AppResources;
 
         public PM.PackageManager PackageManager { get; } = new PM.PackageManager();
@@ -62,8 +60,10 @@ namespace Android.Content
         }
 
         public PM.Permission CheckSelfPermission(string permission) =>
-            (permission == Manifest.Permission.AccessFineLocation || permission == Manifest.Permission.AccessCoarseLocation) && !Simulator.Phone.Current.LocationGranted
-                ? PM.Permission.Denied : PM.Permission.Granted;
+            IsLocation(permission) && !Simulator.Phone.Current.LocationGranted ? PM.Permission.Denied : PM.Permission.Granted;
+
+        internal static bool IsLocation(string permission) =>
+            permission == Manifest.Permission.AccessFineLocation || permission == Manifest.Permission.AccessCoarseLocation;
     }
 
     public class ContextWrapper : Context

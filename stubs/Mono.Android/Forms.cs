@@ -223,8 +223,6 @@ namespace Xamarin.Forms.Platform.Android
         /// </summary>
         public static Page CurrentPage { get; private set; }
 
-        public static event EventHandler ScreenChanged;
-
         protected void LoadApplication(Application application)
         {
             _application = application ?? throw new ArgumentNullException(nameof(application));
@@ -275,7 +273,6 @@ namespace Xamarin.Forms.Platform.Android
                 CurrentPage = page;
                 page?.SendAppearing();
             }
-            ScreenChanged?.Invoke(this, EventArgs.Empty);
         }
 
         protected override void OnStart()

@@ -21,10 +21,6 @@ namespace Java.Lang
 
         internal Type Type { get; }
 
-        public string Name => Type.FullName;
-
-        public static Class FromType(Type type) => new Class(type);
-
         /// <summary>
         /// Finds a method, hidden ones included, by its Java name and parameter types.
         /// </summary>

@@ -146,8 +146,6 @@ namespace Android.App
     public sealed class ActivityAttribute : Attribute
     {
         public string Label { get; set; }
-        public string Icon { get; set; }
-        public string Theme { get; set; }
         public bool MainLauncher { get; set; }
     }
 
@@ -170,18 +168,6 @@ namespace Android.App
         }
 
         protected virtual void OnStart()
-        {
-        }
-
-        protected virtual void OnRestart()
-        {
-        }
-
-        protected virtual void OnResume()
-        {
-        }
-
-        protected virtual void OnPause()
         {
         }
 
@@ -208,32 +194,17 @@ namespace Android.App
         public void RequestPermissions(string[] permissions, int requestCode)
         {
             Console.WriteLine($"[Android] permission request: {string.Join(", ", permissions)} -> Allow");
-            foreach (var permission in permissions)
+            if (permissions.Any(IsLocation))
             {
-                if (permission == Manifest.Permission.AccessFineLocation || permission == Manifest.Permission.AccessCoarseLocation)
-                {
-                    Simulator.Phone.Current.LocationGranted = true;
-                }
+                Simulator.Phone.Current.LocationGranted = true;
             }
             var grants = permissions.Select(p => CheckSelfPermission(p)).ToArray();
             Looper.MainLooper.Post(() => OnRequestPermissionsResult(requestCode, permissions, grants));
         }
 
         internal void Create() => OnCreate(null);
-        internal void Start(bool restart)
-        {
-            if (restart)
-            {
-                OnRestart();
-            }
-            OnStart();
-            OnResume();
-        }
-        internal void Stop()
-        {
-            OnPause();
-            OnStop();
-        }
+        internal void Start() => OnStart();
+        internal void Stop() => OnStop();
     }
 
     /// <summary>
@@ -250,8 +221,6 @@ namespace Android.App
         /// </summary>
         public static string DataDirectory { get; set; } = Path.Combine(Path.GetTempPath(), "velromex-android-" + Environment.ProcessId);
 
-        public static Activity Activity => _activity;
-
         /// <summary>
         /// Creates and starts the activity marked MainLauncher in the given assembly, as the system
         /// does when the user opens the app. Call on the main thread after Looper.Prepare.
@@ -265,7 +234,7 @@ namespace Android.App
             _activity = (Activity)Activator.CreateInstance(type);
             _stopped = false;
             _activity.Create();
-            _activity.Start(false);
+            _activity.Start();
             return _activity;
         }
 
@@ -283,7 +252,7 @@ namespace Android.App
             if (_activity != null && _stopped)
             {
                 _stopped = false;
-                _activity.Start(true);
+                _activity.Start();
             }
         }
 

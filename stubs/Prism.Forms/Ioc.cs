@@ -29,8 +29,6 @@ namespace Prism.Ioc
 
         void RegisterSingleton<TFrom, TTo>() where TTo : TFrom;
 
-        void Register<TFrom, TTo>() where TTo : TFrom;
-
         void RegisterForNavigation<TView>(string name = null);
     }
 
@@ -45,8 +43,6 @@ namespace Prism.Ioc
         public void RegisterInstance<T>(T instance) => _services.AddSingleton(typeof(T), instance);
 
         public void RegisterSingleton<TFrom, TTo>() where TTo : TFrom => _services.AddSingleton(typeof(TFrom), typeof(TTo));
-
-        public void Register<TFrom, TTo>() where TTo : TFrom => _services.AddTransient(typeof(TFrom), typeof(TTo));
 
         public void RegisterForNavigation<TView>(string name = null) => _pages[name ?? typeof(TView).Name] = typeof(TView);
 

@@ -63,43 +63,30 @@ namespace Prism.Mvvm
 
 namespace Prism.Commands
 {
-    public class DelegateCommand : ICommand
+    /// <summary>
+    /// A command that can always run (the app gives none a condition).
+    /// </summary>
+    public class DelegateCommand : DelegateCommand<object>
     {
-        readonly Action _execute;
-        readonly Func<bool> _canExecute;
-
-        public DelegateCommand(Action execute, Func<bool> canExecute = null)
+        public DelegateCommand(Action execute) : base(_ => execute())
         {
-            _execute = execute ?? throw new ArgumentNullException(nameof(execute));
-            _canExecute = canExecute;
         }
-
-        public event EventHandler CanExecuteChanged;
-
-        public bool CanExecute(object parameter) => _canExecute?.Invoke() ?? true;
-
-        public void Execute(object parameter) => _execute();
-
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 
     public class DelegateCommand<T> : ICommand
     {
         readonly Action<T> _execute;
-        readonly Func<T, bool> _canExecute;
 
-        public DelegateCommand(Action<T> execute, Func<T, bool> canExecute = null)
+        public DelegateCommand(Action<T> execute) => _execute = execute ?? throw new ArgumentNullException(nameof(execute));
+
+        public event EventHandler CanExecuteChanged
         {
-            _execute = execute ?? throw new ArgumentNullException(nameof(execute));
-            _canExecute = canExecute;
+            add { }
+            remove { }
         }
 
-        public event EventHandler CanExecuteChanged;
-
-        public bool CanExecute(object parameter) => _canExecute?.Invoke((T)parameter) ?? true;
+        public bool CanExecute(object parameter) => true;
 
         public void Execute(object parameter) => _execute((T)parameter);
-
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 }

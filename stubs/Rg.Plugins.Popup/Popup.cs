@@ -139,12 +139,10 @@ namespace Rg.Plugins.Popup
 
 namespace Rg.Plugins.Popup.Extensions
 {
+    /// <summary>
+    /// The app imports this namespace but calls none of its extensions.
+    /// </summary>
     public static class NavigationExtensions
     {
-        public static Task PushPopupAsync(this INavigation navigation, PopupPage page, bool animate = true) =>
-            Services.PopupNavigation.Instance.PushAsync(page, animate);
-
-        public static Task PopPopupAsync(this INavigation navigation, bool animate = true) =>
-            Services.PopupNavigation.Instance.PopAsync(animate);
     }
 }

@@ -165,12 +165,6 @@ namespace Simulator
 
         static byte[] Utf8(string s) => Encoding.UTF8.GetBytes(s ?? "");
 
-        public void SetBattery(byte level)
-        {
-            Battery = level;
-            Notified?.Invoke(BleUuid(0x180F), BleUuid(0x2A19), new[] { level });
-        }
-
         /// <summary>
         /// Sends the status with the given code as a 1EE3 notification.
         /// </summary>
