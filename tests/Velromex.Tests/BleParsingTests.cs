@@ -38,7 +38,7 @@ namespace Velromex.Tests
         }
 
         [Fact]
-        public void AdvertisedProductDataParsesWithItsCompanyId()
+        public void AdvertisedProductDataParsesWithOrWithoutItsCompanyId()
         {
             Assert.True(HpSpecificData.TryParse(new byte[] { 0x06, 0x2F, 2, 1, 0x12, 0x34, 0x56, 1 }, out var data));
             Assert.Equal(HpSpecificData.VelromexCompanyId, data.CompanyId);
@@ -46,6 +46,9 @@ namespace Velromex.Tests
             Assert.Equal(new byte[] { 0x12, 0x34, 0x56 }, data.BdAddress);
             Assert.Equal(1, data.ProductImageId);
             Assert.False(HpSpecificData.TryParse(new byte[] { 0x06, 0x2F, 2 }, out _));
+            Assert.True(HpSpecificData.TryParse(new byte[] { 2, 1, 0x12, 0x34, 0x56, 1 }, false, out data));
+            Assert.Equal(HpSpecificData.VelromexCompanyId, data.CompanyId);
+            Assert.Equal(new byte[] { 0x12, 0x34, 0x56 }, data.BdAddress);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading;
 using Android.App;
 using Simulator;
 using Velromex.Ble;
@@ -66,6 +67,20 @@ namespace Velromex.Tests
             // Next start: the headset no longer advertises, so only the cached product info can find it.
             AppHost.Start(AppHost.Phone(headset: "\"bonded\": true, \"audioConnected\": true, \"bleName\": \"other\""), data);
             Connected();
+        }
+
+        [Fact]
+        public void AScanKeepsAnotherHeadsetUnderItsOwnAddress()
+        {
+            AppHost.Start(AppHost.Phone());
+            AppHost.WaitFor<ConnectStartGuidePage>();
+            var scanner = new DeviceScanner(Plugin.BLE.CrossBluetoothLE.Current.Adapter);
+            var searched = BdAddress.Parse("F4:0E:11:AA:BB:CC");
+            var scan = scanner.ScanDevice(searched, new[] { 1500 }, CancellationToken.None);
+            AppHost.WaitUntil(() => scan.IsCompleted);
+            Assert.Null(scan.Result.Item1);
+            Assert.Null(scanner.GetKnownDevice(searched));
+            Assert.Equal(Phone.Current.Headset.BleId, scanner.GetKnownDevice(BdAddress.Parse("F4:0E:11:12:34:56")).DeviceId);
         }
 
         [Fact]

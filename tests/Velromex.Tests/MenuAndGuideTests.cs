@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using Android.App;
 using Rg.Plugins.Popup.Services;
 using Simulator;
+using Velromex.Forms;
 using Velromex.HpApp.ViewModels;
 using Velromex.HpApp.Views;
 using Xamarin.Forms.Platform.Android;
@@ -43,6 +45,13 @@ namespace Velromex.Tests
             Assert.Equal("Noise cancelling", AppHost.WaitFor<HowToUseDetailPage>().Title);
             Launcher.Back();
             AppHost.WaitFor<HowToUseRootPage>();
+
+            // A toolbar item made with only an activated action runs it when tapped.
+            var activated = false;
+            root.LeftToolbarItems.Add(new AppToolbarItem("back", "cmn_return", () => activated = true));
+            var left = (Xamarin.Forms.StackLayout)((LcrLayout)root.AppToolbar.Content).Left;
+            ((Xamarin.Forms.IButtonController)left.Children.Last()).SendClicked();
+            Assert.True(activated);
             Model<HowToUseRootPageViewModel>(root).CloseCommand.Execute(null);
             var control = Model<DeviceControlPageViewModel>(AppHost.WaitFor<DeviceControlPage>());
 

@@ -7,10 +7,9 @@ namespace Velromex.Ble
     public static class BdAddress
     {
 		/// <summary>
-		/// Expects six colon-separated hex pairs such as "AA:BB:CC:DD:EE:FF". The trailing + lets
-		/// the last group repeat, and group 6 then holds only the final pair.
+		/// Expects six colon-separated hex pairs such as "AA:BB:CC:DD:EE:FF".
 		/// </summary>
-		private static readonly Regex _bdAddressRe = new Regex("^([0-9a-fA-F]{2}):([0-9a-fA-F]{2}):([0-9a-fA-F]{2}):([0-9a-fA-F]{2}):([0-9a-fA-F]{2}):([0-9a-fA-F]{2})+$");
+		private static readonly Regex _bdAddressRe = new Regex("^([0-9a-fA-F]{2}):([0-9a-fA-F]{2}):([0-9a-fA-F]{2}):([0-9a-fA-F]{2}):([0-9a-fA-F]{2}):([0-9a-fA-F]{2})$");
         public static byte[] Parse(string str)
         {
             if (TryParse(str, out byte[] bdAddress))

@@ -47,18 +47,18 @@ namespace Velromex.Ble
 		public async Task<BleValue> ReadAsync(CancellationToken cancellationToken = default(CancellationToken))
 		{
 			if (_ch != null) {
-				try {
-					// Notifications that arrive while this read is running are suppressed, so
-					// listeners do not react to the read's own result.
-					_reading = true;
-					using (await _asyncLock.LockAsync()){
+				using (await _asyncLock.LockAsync()){
+					try {
+						// Notifications that arrive while this read is running are suppressed, so
+						// listeners do not react to the read's own result.
+						_reading = true;
 						return await autoRetry("Read", async () => {
 							return await ReadAsyncInternal(cancellationToken);
 						});
 					}
-				}
-				finally {
-					_reading = false;
+					finally {
+						_reading = false;
+					}
 				}
 			}
 			else {

@@ -17,13 +17,12 @@ namespace Velromex.Ble
 		}
 		/// <summary>
 		/// Layout is company id (2 bytes, little-endian, only when hasCompanyId), product id,
-		/// version, 3 address bytes and image id. That is 8 bytes with a company id or 6 without,
-		/// but at least 8 is always required.
+		/// version, 3 address bytes and image id. That is 8 bytes with a company id or 6 without.
 		/// </summary>
 		public static bool TryParse(byte[] data, bool hasCompanyId, out HpSpecificData ret)
 		{
 			ret = new HpSpecificData();
-			if (data != null && data.Length >= 8)
+			if (data != null && data.Length >= (hasCompanyId ? 8 : 6))
 			{
 				int i = 0;
 				if (hasCompanyId){

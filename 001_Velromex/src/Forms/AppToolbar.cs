@@ -301,13 +301,17 @@ namespace Velromex.Forms
             // The binding source is the item itself, so a later change to Icon updates the image.
             button.SetBinding(Button.ImageProperty, new Binding("Icon", BindingMode.Default, null, null, null, item));
 
-            // A tap runs only the item's Command, and only if it exists and CanExecute returns
-            // true. Items that have only an activated action get no response from the tap.
+            // A tap runs the item's Command if CanExecute returns true. Items that have no Command
+            // are activated, which runs their activated action.
             button.Clicked += (s, e) =>
             {
                 if (item.Command?.CanExecute(item.CommandParameter) ?? false)
                 {
                     item.Command.Execute(item.CommandParameter);
+                }
+                else if (item.Command == null)
+                {
+                    ((IMenuItemController)item).Activate();
                 }
             };
 

@@ -39,9 +39,9 @@ namespace Velromex.HpApp.Models
             {
                 if (_adapter.IsScanning)
                 {
-                    // Dispose cannot await, so the stop task is run synchronously and any failure
-                    // is only logged.
-                    _adapter.StopScanningForDevicesAsync().RunSynchronously();
+                    // Dispose cannot await, so it waits for the stop task and any failure is only
+                    // logged.
+                    _adapter.StopScanningForDevicesAsync().Wait();
                 }
             }
             catch (Exception e)
@@ -171,7 +171,8 @@ namespace Velromex.HpApp.Models
                 ProductId = data.ProductId,
                 Version = data.Version,
                 ProductImageId = data.ProductImageId,
-                BdAddress = _searchAddress,
+                // The advertisement holds only the last three address bytes; the prefix is the searched one.
+                BdAddress = _searchAddress.Take(3).Concat(data.BdAddress).ToArray(),
             };
             // The device is recorded before the address check, so a matching-vendor device with
             // another address is skipped on every later scan in this process.

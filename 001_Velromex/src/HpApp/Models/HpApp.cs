@@ -34,6 +34,7 @@ namespace Velromex.HpApp.Models
         private AdvertiseProductInfo _productInfo;
         private int _connedtedSwitchDelay;
         private IBleDevice _bleDevice;
+        private int _sleepEnterTime;
 
         public event EventHandler AppStatusChanged;
         public event EventHandler ConnectStatusChanged;
@@ -92,7 +93,8 @@ namespace Velromex.HpApp.Models
 
         private void StartAutoDisconnectTimer()
         {
-            int sleepEnterTime = Environment.TickCount;
+            // Kept in a field, so a timer left from an earlier sleep counts from the latest one.
+            _sleepEnterTime = Environment.TickCount;
 
             Device.StartTimer(TimeSpan.FromSeconds(30), () =>
             {
@@ -106,7 +108,7 @@ namespace Velromex.HpApp.Models
                 // TickCount differences stay correct across its wraparound as long as the interval
                 // is short. With 30 second ticks and a 240000 ms limit, the disconnect happens on
                 // roughly the eighth tick.
-                if (Environment.TickCount - sleepEnterTime >= SleepDisconnectTimeout)
+                if (Environment.TickCount - _sleepEnterTime >= SleepDisconnectTimeout)
                 {
                     // The disconnect runs on the main thread and checks again, because the app may
                     // have resumed or the link dropped between the tick and this callback.
@@ -402,7 +404,7 @@ namespace Velromex.HpApp.Models
                     AppSettings.Current.AddProductInfo(_productInfo);
                     await _bleDevice.Sync();
                 }
-                catch (TaskCanceledException)
+                catch (OperationCanceledException)
                 {
                     Log.Info("Connection Cancelled");
                     await DisconnectPeripheral();
@@ -489,6 +491,7 @@ namespace Velromex.HpApp.Models
                     catch (Exception e)
                     {
                         Log.Exception(e, "ConnectToSystemConnectedPeripheral");
+                        await _ble.Adapter.DisconnectDeviceAsync(dev);
                     }
                 }
             }

@@ -91,8 +91,8 @@ namespace Velromex.HpApp.ViewModels
                 AppStatus.Connected,
                 async () => { await navigationService.GoBackAsync(useModalNavigation: true); });
 
-            // The same modal go-back is used for both the close button and the status-driven exit.
-            CloseCommand = new Command(async () => { await navigationService.GoBackAsync(useModalNavigation: true); });
+            // The root page pushed this page inside its navigation page, so closing goes back to it.
+            CloseCommand = new Command(async () => { await navigationService.GoBackAsync(useModalNavigation: false); });
         }
 
         /// <summary>

@@ -53,8 +53,8 @@ namespace Velromex.HpApp.Views
                         actualHeight = imageSize.Request.Height;
                     }
                     // Half the leftover space goes on each side. The 200x100 example lands at (0,
-                    // 50).
-                    child.Layout(new Rectangle((width - actualWidth) / 2, (height - actualHeight) / 2, actualWidth, actualHeight));
+                    // 50) from the region's origin.
+                    child.Layout(new Rectangle(x + (width - actualWidth) / 2, y + (height - actualHeight) / 2, actualWidth, actualHeight));
                 }
             }
         }
