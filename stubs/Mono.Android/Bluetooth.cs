@@ -167,6 +167,13 @@ namespace Android.Bluetooth
             return true;
         }
 
+        /// <summary>
+        /// The proxies here hold no connection to a profile service, so there is nothing to unbind.
+        /// </summary>
+        public void CloseProfileProxy(ProfileType profile, IBluetoothProfile proxy)
+        {
+        }
+
         internal static void Later(int milliseconds, Action action) =>
             Task.Delay(milliseconds).ContinueWith(_ => Looper.MainLooper.Post(action));
     }

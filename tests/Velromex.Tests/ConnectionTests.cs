@@ -84,6 +84,18 @@ namespace Velromex.Tests
         }
 
         [Fact]
+        public void AnAudioConnectRightAfterTheServiceStartsWaitsForItsProfiles()
+        {
+            AppHost.Start(AppHost.Phone(headset: "\"bonded\": true"));
+            AppHost.WaitFor<ConnectStartGuidePage>();
+            var a2dp = Xamarin.Forms.DependencyService.Get<IA2dpService>(Xamarin.Forms.DependencyFetchTarget.NewInstance);
+            var connect = a2dp.Connect(true, new BleDeviceFactory(), CancellationToken.None);
+            AppHost.WaitUntil(() => connect.IsCompleted);
+            Assert.Null(connect.Exception);
+            Assert.True(Phone.Current.Headset.AudioConnected);
+        }
+
+        [Fact]
         public void AutoConnectsThroughTheSystemList()
         {
             AppHost.Start(AppHost.Phone(headset: "\"bonded\": true, \"audioConnected\": true, \"bleInSystemList\": true"));

@@ -17,6 +17,8 @@ namespace Velromex.Bluetooth
             _profile = profile ?? throw new ArgumentNullException(nameof(profile));
         }
 
+        public IBluetoothProfile Profile => _profile;
+
         public IList<BluetoothDevice> ConnectedDevices => _profile.ConnectedDevices;
 
         public ProfileState GetConnectionState(BluetoothDevice device) => _profile.GetConnectionState(device);

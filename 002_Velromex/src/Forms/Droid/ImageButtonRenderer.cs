@@ -177,15 +177,15 @@ namespace Velromex.Forms.Droid
             {
                 float decrementedSize = newTextSize - 2.0f;
 
-                // Has no lower bound, so it stops only when some size fits the available height.
+                // Stops at 1 sp, even when the text does not fit at that size.
                 while (true)
                 {
                     textPaint.TextSize = TypedValue.ApplyDimension(ComplexUnitType.Sp, decrementedSize, metrics);
                     myStaticLayout = new StaticLayout(Element.Text, textPaint, (int)availableWidth, Android.Text.Layout.Alignment.AlignNormal,
                                                       Control.LineSpacingMultiplier, Control.LineSpacingExtra, Control.IncludeFontPadding);
-                    if (myStaticLayout.Height <= availableHeight)
+                    if (myStaticLayout.Height <= availableHeight || decrementedSize <= 1.0f)
                         break;
-                    decrementedSize = decrementedSize - 2.0f;
+                    decrementedSize = System.Math.Max(decrementedSize - 2.0f, 1.0f);
                 }
 
                 textPaint.TextSize = TypedValue.ApplyDimension(ComplexUnitType.Sp, decrementedSize + 1.0f, metrics);

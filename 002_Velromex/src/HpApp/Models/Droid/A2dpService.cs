@@ -115,7 +115,7 @@ namespace Velromex.HpApp.Models.Droid
 
         /// <summary>
         /// Proxies arrive later through the listener, so _a2dpProxy and _headsetProxy stay null
-        /// until then. The A2DP receiver stays registered until Dispose.
+        /// until then. The proxies and the A2DP receiver are kept until Dispose.
         /// </summary>
         public A2dpService()
         {
@@ -132,6 +132,8 @@ namespace Velromex.HpApp.Models.Droid
 
         public void Dispose()
         {
+            _bluetoothManager.Adapter.CloseProfileProxy(ProfileType.A2dp, _a2dpProxy?.Profile);
+            _bluetoothManager.Adapter.CloseProfileProxy(ProfileType.Headset, _headsetProxy?.Profile);
             if (_receiver != null)
             {
                 var context = Android.App.Application.Context;
@@ -212,16 +214,17 @@ namespace Velromex.HpApp.Models.Droid
                     }
 
                     // Up to 12 attempts, each waiting 2.5 s, so about 30 s in total. Each round
-                    // re-requests any profile that has fallen back to Disconnected.
+                    // re-requests any profile that has fallen back to Disconnected; a profile whose
+                    // proxy has not arrived yet is requested in a later round.
                     for (int i = 0 ; i < 12 && _a2dpDevice == null ; i++)
                     {
-                        var state = _a2dpProxy.GetConnectionState(btDevice);
+                        var state = _a2dpProxy?.GetConnectionState(btDevice);
                         if (state == ProfileState.Disconnected && !_a2dpProxy.Connect(btDevice))
                         {
                             throw new Exception("A2DP can not connect to profile");
                         }
 
-                        state = _headsetProxy.GetConnectionState(btDevice);
+                        state = _headsetProxy?.GetConnectionState(btDevice);
                         if (state == ProfileState.Disconnected && !_headsetProxy.Connect(btDevice))
                         {
                             //ヘッドセットの接続に失敗したとしても問題はないので通知するのみ.
@@ -297,8 +300,8 @@ namespace Velromex.HpApp.Models.Droid
                 }
                 while (completedTask != discoveryTask);
 
-                // If the wait was cancelled, reading Result throws, which ends Connect.
-                return discoveryTask.Result;
+                // If the wait was cancelled, awaiting it throws the cancellation, which ends Connect.
+                return await discoveryTask;
             }
             finally
             {
@@ -320,8 +323,8 @@ namespace Velromex.HpApp.Models.Droid
                 _disconnectCompletionSource = new TaskCompletionSource<bool>();
 
                 var device = _a2dpDevice;
-                _a2dpProxy.Disconnect(device);
-                _headsetProxy.Disconnect(device);
+                _a2dpProxy?.Disconnect(device);
+                _headsetProxy?.Disconnect(device);
 
                 await Task.WhenAny(_disconnectCompletionSource.Task, Task.Delay(5000));
                 
