@@ -171,7 +171,8 @@ namespace Velromex.HpApp.Models
                 ProductId = data.ProductId,
                 Version = data.Version,
                 ProductImageId = data.ProductImageId,
-                // The advertisement holds only the last three address bytes; the prefix is the searched one.
+                // The advertisement holds only the last three address bytes; the prefix is the
+                // searched one.
                 BdAddress = _searchAddress.Take(3).Concat(data.BdAddress).ToArray(),
             };
             // The device is recorded before the address check, so a matching-vendor device with
