@@ -217,9 +217,9 @@ namespace Velromex.Ble
 					// instead of reaching the BLE layer.
 					handler.InvokeOnMainThread(this, EventArgs.Empty);
 				}
-				catch (Exception e_){
+				catch (Exception ex){
 					Log.Error(string.Format("Char: {0} Updated  caught exception, ignored.", Name));
-					Log.Exception(e_);
+					Log.Exception(ex);
 				}
 			}
 		}

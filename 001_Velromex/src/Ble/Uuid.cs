@@ -31,12 +31,12 @@ namespace Velromex.Ble
         /// </summary>
         internal static Guid UuidOf<T>()
         {
-            var assets = typeof(T).GetCustomAttributes(typeof(UuidAttribute), true);
-            if (assets == null || assets.Length == 0)
+            var attributes = typeof(T).GetCustomAttributes(typeof(UuidAttribute), true);
+            if (attributes == null || attributes.Length == 0)
             {
                 throw new ArgumentException();
             }
-            return (assets[0] as UuidAttribute).Value;
+            return (attributes[0] as UuidAttribute).Value;
         }
     }
 

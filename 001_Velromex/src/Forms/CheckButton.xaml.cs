@@ -65,14 +65,14 @@ namespace Velromex.Forms
             null,
             (b, o, n) =>
             {
-                (b as CheckButton).CheckStateChangeed((CheckState)n);
+                (b as CheckButton).CheckStateChanged((CheckState)n);
             });
 
         /// <summary>
         /// チェック状態変更時
         /// </summary>
         /// <param name="newState">チェック後の状態</param>
-        private void CheckStateChangeed(CheckState newState)
+        private void CheckStateChanged(CheckState newState)
         {
             // The state names must match the VisualStateGroups declared by whoever styles this
             // view. An unknown value does nothing and leaves the previous state shown.

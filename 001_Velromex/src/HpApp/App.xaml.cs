@@ -225,11 +225,11 @@ namespace Velromex.HpApp
 
         private async System.Threading.Tasks.Task ShowErrorPage(string errorMessage)
         {
-            var pram = new NavigationParameters();
-            pram.Add("Message", errorMessage);
+            var param = new NavigationParameters();
+            param.Add("Message", errorMessage);
             // The leading "/" resets the navigation stack so the error screen replaces whatever
             // was shown.
-            await NavigationService.NavigateAsync("/AppNavigationPage//ErrorPage", pram);
+            await NavigationService.NavigateAsync("/AppNavigationPage//ErrorPage", param);
         }
     }
 }

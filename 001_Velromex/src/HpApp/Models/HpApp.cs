@@ -32,7 +32,7 @@ namespace Velromex.HpApp.Models
         private CancellationTokenSource _connectCancellationTokenSource;
         private Plugin.BLE.Abstractions.Contracts.IDevice _peripheral;
         private AdvertiseProductInfo _productInfo;
-        private int _connedtedSwitchDelay;
+        private int _connectedSwitchDelay;
         private IBleDevice _bleDevice;
         private int _sleepEnterTime;
 
@@ -219,7 +219,7 @@ namespace Velromex.HpApp.Models
         /// </summary>
         private void StartConnectSequence(int connectedDelay = 750)
         {
-            _connedtedSwitchDelay = connectedDelay;
+            _connectedSwitchDelay = connectedDelay;
             OnBleStateChanged(_ble, EventArgs.Empty);
         }
 
@@ -391,9 +391,9 @@ namespace Velromex.HpApp.Models
 
                     // ConnectStatus already says Connected during this delay, while Status is
                     // still Connecting. A cancel that arrives now still aborts through the token.
-                    if (_connedtedSwitchDelay > 0)
+                    if (_connectedSwitchDelay > 0)
                     {
-                        await Task.Delay(_connedtedSwitchDelay, cancellationToken);
+                        await Task.Delay(_connectedSwitchDelay, cancellationToken);
                     }
 
                     cancellationToken.ThrowIfCancellationRequested();
@@ -435,7 +435,7 @@ namespace Velromex.HpApp.Models
             }
         }
 
-        private async Task<AdvertiseProductInfo> ConnectToSystemConnectedPeripheral(CancellationToken tcs)
+        private async Task<AdvertiseProductInfo> ConnectToSystemConnectedPeripheral(CancellationToken cancellationToken)
         {
             IReadOnlyList<AdvertiseProductInfo> knownDevices = AppSettings.Current.GetProductInfos();
             var serviceId = UuidAttribute.UuidOf<ProductInfoService>();
@@ -459,10 +459,10 @@ namespace Velromex.HpApp.Models
                     try
                     {
                         Log.Info($"ConnectToSystemConnectedPeripheral {dev.Id} {dev.Name}");
-                        await _ble.Adapter.ConnectToDeviceAsync(dev, new ConnectParameters(false, true), tcs);
+                        await _ble.Adapter.ConnectToDeviceAsync(dev, new ConnectParameters(false, true), cancellationToken);
                         var service = await dev.GetServiceAsync(serviceId);
-                        var characteristics = await service.GetCharacteristicAsync(Uuid.Velromex(0x1ED3));
-                        var specific = await characteristics.ReadAsync(tcs);
+                        var characteristic = await service.GetCharacteristicAsync(Uuid.Velromex(0x1ED3));
+                        var specific = await characteristic.ReadAsync(cancellationToken);
                         // The advertised address bytes are compared with the last three bytes of
                         // the A2DP address. On a mismatch the device is disconnected and the next
                         // one is tried.
@@ -499,7 +499,7 @@ namespace Velromex.HpApp.Models
             return null;
         }
 
-        private async Task<bool> ScanPeripheral(CancellationToken tcs)
+        private async Task<bool> ScanPeripheral(CancellationToken cancellationToken)
         {
             using (var scanner = new DeviceScanner(_ble.Adapter))
             {
@@ -509,10 +509,10 @@ namespace Velromex.HpApp.Models
                     // Each timeout is passed to the scanner as one stage. How the stages are
                     // applied is up to DeviceScanner.
                     int[] timeouts = new int[] { 3000, 15000, 30000 };
-                    (_peripheral, _productInfo) = await scanner.ScanDevice(_a2dpDeviceId, timeouts, tcs);
+                    (_peripheral, _productInfo) = await scanner.ScanDevice(_a2dpDeviceId, timeouts, cancellationToken);
                     if (Device.RuntimePlatform == Device.Android)
                     {
-                        await Task.Delay(500, tcs);
+                        await Task.Delay(500, cancellationToken);
                     }
                     if (_productInfo == null)
                     {
@@ -523,7 +523,7 @@ namespace Velromex.HpApp.Models
             return true;
         }
 
-        private async Task ConnectPeripheralInternal(CancellationToken tcs)
+        private async Task ConnectPeripheralInternal(CancellationToken cancellationToken)
         {
             // There are up to 3 attempts with 1 second between them. A cancelled token makes the
             // delay throw, which ends the retries at once.
@@ -534,11 +534,11 @@ namespace Velromex.HpApp.Models
                     ConnectParameters param = new ConnectParameters(false, true);
                     if (_peripheral == null)
                     {
-                        _peripheral = await _ble.Adapter.ConnectToKnownDeviceAsync(_productInfo.DeviceId, param, tcs);
+                        _peripheral = await _ble.Adapter.ConnectToKnownDeviceAsync(_productInfo.DeviceId, param, cancellationToken);
                     }
                     else
                     {
-                        await _ble.Adapter.ConnectToDeviceAsync(_peripheral, param, tcs);
+                        await _ble.Adapter.ConnectToDeviceAsync(_peripheral, param, cancellationToken);
                     }
                     return;
                 }
@@ -546,7 +546,7 @@ namespace Velromex.HpApp.Models
                 {
                     Log.Exception(e, nameof(ConnectPeripheralInternal));
                 }
-                await Task.Delay(1000, tcs);
+                await Task.Delay(1000, cancellationToken);
             }
             throw new Exception("Connection Failed (too many failed)");
         }
@@ -579,7 +579,7 @@ namespace Velromex.HpApp.Models
             }
             _peripheral = null;
             _productInfo = null;
-            _connedtedSwitchDelay = 0;
+            _connectedSwitchDelay = 0;
         }
 
         private async void adapter_DeviceLost(object sender, DeviceEventArgs e)

@@ -15,7 +15,7 @@ namespace Velromex.HpApp.ViewModels
             // moves on to the page for the new status.
             _autoNavigator = new AutoNavigator(this, app, AppStatus.WaitStartConnect);
 
-            AboutThisAppCommmand = new DelegateCommand(async () =>
+            AboutThisAppCommand = new DelegateCommand(async () =>
             {
                 await navigationService.NavigateAsync("AppNavigationPage/AboutThisAppPage", null, true);
             });
@@ -42,7 +42,7 @@ namespace Velromex.HpApp.ViewModels
             });
         }
 
-        public ICommand AboutThisAppCommmand { get; }
+        public ICommand AboutThisAppCommand { get; }
 
         public ICommand ConnectToPairedDeviceCommand { get; }
 

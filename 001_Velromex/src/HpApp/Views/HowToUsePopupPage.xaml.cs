@@ -35,12 +35,12 @@ namespace Velromex.HpApp.Views
 			// A missing resource key throws KeyNotFoundException; a resource that is not a Style
 			// becomes null and the label keeps default styling.
 			var blockTitleStyle = Application.Current.Resources["howToUsePopupBlockTitle"] as Style;
-			var blockNextStyle = Application.Current.Resources["howToUsePopupBlockText"] as Style;
+			var blockTextStyle = Application.Current.Resources["howToUsePopupBlockText"] as Style;
 			// A null array throws here; an empty one leaves only the title.
 			foreach (var block in blocks)
 			{
 				this.messageLayout.Children.Add(new Label { Style = blockTitleStyle, Text = block.Title });
-				this.messageLayout.Children.Add(new Label { Style = blockNextStyle, Text = block.Description });
+				this.messageLayout.Children.Add(new Label { Style = blockTextStyle, Text = block.Description });
 			}
 		}
 
