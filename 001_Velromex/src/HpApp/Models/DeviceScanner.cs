@@ -157,11 +157,10 @@ namespace Velromex.HpApp.Models
             HpSpecificData data;
             // A record that fails to parse or carries another company ID is ignored for the rest
             // of the process, because the set is static.
-            if (!HpSpecificData.TryParse(ad.Data, out data) || data.CompanyId != 0x2F06)
+            if (!HpSpecificData.TryParse(ad.Data, out data) || data.CompanyId != HpSpecificData.VelromexCompanyId)
             {
                 // 違うデバイス
                 _ignoredDevices.Add(dev.Id);
-                data = null;
                 return;
             }
             var productInfo = new AdvertiseProductInfo

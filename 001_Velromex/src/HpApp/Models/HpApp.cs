@@ -217,7 +217,7 @@ namespace Velromex.HpApp.Models
         /// state change. The delay is how long ConnectStatus stays Connected before Status switches
         /// to Connected.
         /// </summary>
-        private void StartConnectSequence(int connectedDelay = 750)
+        private void StartConnectSequence(int connectedDelay = DefaultConnectedDelay)
         {
             _connectedSwitchDelay = connectedDelay;
             OnBleStateChanged(_ble, EventArgs.Empty);

@@ -32,8 +32,8 @@ namespace Velromex.HpApp.ViewModels
         private static readonly Dictionary< ushort, (string ProductImageName, string TitleImageName)> _productImages = new Dictionary<ushort, (string, string)>()
         {
             // MS9BN
-            { (ushort)(512), ( "product_ms9bn_black", "header_number_ms9bn") },
-            { (ushort)(513), ( "product_ms9bn_gold", "header_number_ms9bn") },
+            { 512, ( "product_ms9bn_black", "header_number_ms9bn") },
+            { 513, ( "product_ms9bn_gold", "header_number_ms9bn") },
         };
 
         private AutoNavigator _autoNavigator;
