@@ -153,19 +153,19 @@ namespace Velromex.Forms.Droid
 
             // The first non-null compound drawable is used wherever it sits. A side image narrows
             // the width and a top or bottom image shortens the height.
-            var leftDrawable = Control.GetCompoundDrawables().FirstOrDefault(d => d != null);
+            var imageDrawable = Control.GetCompoundDrawables().FirstOrDefault(d => d != null);
 
-            if (leftDrawable != null)
+            if (imageDrawable != null)
             {
                 switch (Element.ContentLayout.Position)
                 {
                     case Xamarin.Forms.Button.ButtonContentLayout.ImagePosition.Left:
                     case Xamarin.Forms.Button.ButtonContentLayout.ImagePosition.Right:
-                        availableWidth -= leftDrawable.IntrinsicWidth + Control.CompoundDrawablePadding;
+                        availableWidth -= imageDrawable.IntrinsicWidth + Control.CompoundDrawablePadding;
                         break;
                     case Xamarin.Forms.Button.ButtonContentLayout.ImagePosition.Top:
                     case Xamarin.Forms.Button.ButtonContentLayout.ImagePosition.Bottom:
-                        availableHeight -= leftDrawable.IntrinsicHeight + Control.CompoundDrawablePadding;
+                        availableHeight -= imageDrawable.IntrinsicHeight + Control.CompoundDrawablePadding;
                         break;
                 }
             }

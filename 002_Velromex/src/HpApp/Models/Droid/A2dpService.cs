@@ -122,9 +122,9 @@ namespace Velromex.HpApp.Models.Droid
             var context = Android.App.Application.Context;
             _bluetoothManager = context.GetSystemService(Context.BluetoothService) as BluetoothManager;
 
-            var listner = new ServiceListener(this);
-            _bluetoothManager.Adapter.GetProfileProxy(context, listner, ProfileType.A2dp);
-            _bluetoothManager.Adapter.GetProfileProxy(context, listner, ProfileType.Headset);
+            var listener = new ServiceListener(this);
+            _bluetoothManager.Adapter.GetProfileProxy(context, listener, ProfileType.A2dp);
+            _bluetoothManager.Adapter.GetProfileProxy(context, listener, ProfileType.Headset);
 
             _receiver = new A2dpReceiver(this);
             context.RegisterReceiver(_receiver, new IntentFilter(BluetoothA2dp.ActionConnectionStateChanged));
@@ -231,11 +231,11 @@ namespace Velromex.HpApp.Models.Droid
                             Velromex.Log.Warn("Headset can not connect to profile");
                         }
 
-                        var _ = _a2dpConnectCompletionSource.Task;
+                        var connectTask = _a2dpConnectCompletionSource.Task;
                         // Waits for OnA2dpConnected, triggered by the broadcast or by the proxy
                         // arriving, to complete the source.
-                        var t = await Task.WhenAny(_, Task.Delay(2500));
-                        if (t == _) break;
+                        var completedTask = await Task.WhenAny(connectTask, Task.Delay(2500));
+                        if (completedTask == connectTask) break;
                     }
 
                     if (_a2dpDevice == null)
@@ -389,7 +389,7 @@ namespace Velromex.HpApp.Models.Droid
 
         private void OnBtDeviceFound(BluetoothDevice device)
         {
-            if(IsTargetDevice(device) && Velromex.Ble.BdAddress.TryParse(device.Address, out var bdAddress))
+            if(IsTargetDevice(device))
             {
                 _discoveryCompletionSource?.TrySetResult(device);
             }
